@@ -164,20 +164,20 @@ namespace KNmMbeicBD
         }
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] _params;
-            if (!(Data is DBNull))
-            {
-                // Anything other than DBNull must be an object[]. Otherwise the cast throws
-                // InvalidCastException, and the general catch reports it with its type name.
-                _params =(object[]) Data;
-            }
-            else
-            {
-                _params = new object[1];
-                _params[0] = "";
-            }
+            object[] _params = null;
             try
             {
+                if (!(Data is DBNull))
+                {
+                    // Anything other than DBNull must be an object[]. Otherwise the cast throws
+                    // InvalidCastException, and the general catch reports it with its type name.
+                    _params =(object[]) Data;
+                }
+                else
+                {
+                    _params = new object[1];
+                    _params[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, _params);
             }
             catch (FaultException x)

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace KNmMbeicBD.Tests
@@ -32,6 +33,18 @@ namespace KNmMbeicBD.Tests
                 Assert.Equal(1, cuantos);
                 Assert.Equal(new object[] { "Ana", "Luis" }, kactus.AS_GetRecords("nomina", -1, out cuantos, 0, "", ref parametros, ref owner));
                 Assert.Equal(2, cuantos);
+            }
+        }
+
+        [Fact]
+        public void DataRequestEnviaDBNullComoVacioYRechazaLoQueNoEsArreglo()
+        {
+            using (var kactus = servidor.Conectar())
+            {
+                Assert.Equal(new object[] { "d", 4 }, kactus.AS_DataRequest("datos", new object[] { "d", 4 }));
+                Assert.Equal(new object[] { "" }, kactus.AS_DataRequest("datos", DBNull.Value));
+                var x = Assert.Throws<COMException>(() => kactus.AS_DataRequest("datos", 9));
+                Assert.StartsWith("System.InvalidCastException", x.Message);
             }
         }
     }
