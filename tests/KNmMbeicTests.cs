@@ -20,9 +20,8 @@ namespace KNmMbeicBD.Tests
         [Fact]
         public void ConectaIniciaSesionYLeeLoQueEscribio()
         {
-            using (var kactus = new KNmMbeic())
+            using (var kactus = servidor.Canal())
             {
-                kactus.Set_Appserver("localhost", servidor.Puerto);
                 object salida, owner = null, parametros = DBNull.Value;
                 string error;
                 int errores, cuantos;
@@ -40,9 +39,8 @@ namespace KNmMbeicBD.Tests
         [Fact]
         public void UnLoginRechazadoDevuelveUnoConElTextoDelServidor()
         {
-            using (var kactus = new KNmMbeic())
+            using (var kactus = servidor.Canal())
             {
-                kactus.Set_Appserver("localhost", servidor.Puerto);
                 object salida;
                 string error;
                 Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana", "" }, out salida, out error));
@@ -131,8 +129,8 @@ namespace KNmMbeicBD.Tests
             {
                 kactus.ActualizarSalidas("KNM042");
                 kactus.AsignaEmpresa(new object[] { "EMP42" });
-                Assert.Equal(1, servidor.Veces("ActualizarSalidas KNM042"));
-                Assert.Equal(1, servidor.Veces("AsignaEmpresa { EMP42 }"));
+                Assert.Equal(1, servidor.Veces("ActualizarSalidas KNM042", 1));
+                Assert.Equal(1, servidor.Veces("AsignaEmpresa { EMP42 }", 1));
             }
         }
 
@@ -173,9 +171,8 @@ namespace KNmMbeicBD.Tests
         [Fact]
         public void UnFalloDelServidorLlegaComoCOMException()
         {
-            using (var kactus = new KNmMbeic())
+            using (var kactus = servidor.Canal())
             {
-                kactus.Set_Appserver("localhost", servidor.Puerto);
                 var x = Assert.Throws<COMException>(() => kactus.AS_GetProviderNames());
                 Assert.Equal("Debe iniciar sesión antes de llamar AS_GetProviderNames", x.Message);
             }

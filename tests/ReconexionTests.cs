@@ -24,7 +24,7 @@ namespace KNmMbeicBD.Tests
                 servidor.Iniciar();
                 Assert.Equal(DBNull.Value, kactus.AS_ApplyUpdates("turnos", new object[] { "T1", "T2" }, 0, out errores, ref owner));
                 Assert.Equal(new object[] { "T1", "T2" }, kactus.AS_GetRecords("turnos", -1, out cuantos, 0, "", ref parametros, ref owner));
-                Assert.Equal(2, servidor.Veces("ProgramLogin luis"));
+                Assert.Equal(2, servidor.Veces("ProgramLogin luis", 2));
             }
         }
 

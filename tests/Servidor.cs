@@ -5,6 +5,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Xunit;
+
+// Mono's net.tcp channels are not safe with sessions of several servers open at once in one process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace KNmMbeicBD.Tests
 {
@@ -35,17 +39,27 @@ namespace KNmMbeicBD.Tests
             proceso.OutputDataReceived += (s, e) => { lock (Lineas) { if (e.Data != null) Lineas.Add(e.Data); } };
             proceso.Start();
             proceso.BeginOutputReadLine();
-            for (int i = 0; i < 200 && Veces("escuchando") == antes; i++)
-            {
-                Thread.Sleep(100);
-            }
+            Veces("escuchando", antes + 1);
+            Thread.Sleep(250);
         }
 
-        public int Veces(string texto)
+        /// <summary>
+        /// How many lines hold the text, once at least the expected number have come or 20 s have passed.
+        /// </summary>
+        public int Veces(string texto, int esperadas = 0)
         {
-            lock (Lineas)
+            for (int i = 0; ; i++)
             {
-                return Lineas.FindAll(l => l.Contains(texto)).Count;
+                int veces;
+                lock (Lineas)
+                {
+                    veces = Lineas.FindAll(l => l.Contains(texto)).Count;
+                }
+                if (veces >= esperadas || i == 200)
+                {
+                    return veces;
+                }
+                Thread.Sleep(100);
             }
         }
 
@@ -55,10 +69,21 @@ namespace KNmMbeicBD.Tests
             proceso.WaitForExit();
         }
 
-        public KNmMbeic Conectar(string usuario = "ana", string clave = "secreto")
+        /// <summary>
+        /// Mono's net.tcp listener now and then loses a connection that comes about 100 ms after
+        /// the one before, and that client waits forever; so each new channel waits a little first.
+        /// </summary>
+        public KNmMbeic Canal()
         {
+            Thread.Sleep(250);
             var kactus = new KNmMbeic();
             kactus.Set_Appserver("localhost", Puerto);
+            return kactus;
+        }
+
+        public KNmMbeic Conectar(string usuario = "ana", string clave = "secreto")
+        {
+            var kactus = Canal();
             object salida;
             string error;
             kactus.ProgramLogin(new object[] { usuario, clave }, out salida, out error);
