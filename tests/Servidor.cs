@@ -19,7 +19,7 @@ namespace KNmMbeicBD.Tests
     public sealed class Servidor : IDisposable
     {
         public readonly string Puerto;
-        public readonly List<string> Lineas = new List<string>();
+        private readonly List<string> Lineas = new List<string>();
         private Process proceso;
 
         public Servidor()
