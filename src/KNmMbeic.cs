@@ -53,8 +53,12 @@ namespace KNmMbeicBD
             g_valueA = valueA;
             g_valueB = valueB;
             
-            // This replaces the channel field; later calls and reconnects all go through the new
-            // channel.
+            // This replaces the channel field; the old channel is aborted so its session and
+            // socket are released, and later calls and reconnects all go through the new channel.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKNmMbeicWCF>(valueA, valueB).Channel;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Xunit;
 
 namespace KNmMbeicBD.Tests
@@ -33,6 +34,11 @@ namespace KNmMbeicBD.Tests
                 Assert.Equal(1, cuantos);
                 Assert.Equal(new object[] { "Ana", "Luis" }, kactus.AS_GetRecords("nomina", -1, out cuantos, 0, "", ref parametros, ref owner));
                 Assert.Equal(2, cuantos);
+                // A new channel ends the session of the one it replaces.
+                Assert.Equal(0, kactus.ProgramLogin(new object[] { "marta", "secreto" }, out salida, out error));
+                Thread.Sleep(250);
+                kactus.Set_Appserver("localhost", servidor.Puerto);
+                Assert.Equal(1, servidor.Veces("Fin de sesión marta", 1));
             }
         }
 

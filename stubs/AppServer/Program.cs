@@ -1,7 +1,7 @@
 // Stand-in for the WCF application server behind KNmMbeicBD.ServiceReference.IKNmMbeicWCF: a
 // console program that hosts the contract on net.tcp://localhost:<port>/IKNmMbeicWCF, one
-// instance per session, and prints one line for each call. It keeps the providers' records in
-// memory and computes every answer from what it receives.
+// instance per session, and prints one line for each call and one when a session ends. It
+// keeps the providers' records in memory and computes every answer from what it receives.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,7 @@ using KNmMbeicBD.ServiceReference;
 namespace AppServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
-    public class ServidorAplicacion : IKNmMbeicWCF
+    public class ServidorAplicacion : IKNmMbeicWCF, IDisposable
     {
         private static readonly Dictionary<string, List<object>> registros = new Dictionary<string, List<object>>();
         private static readonly Dictionary<string, object[]> parametros = new Dictionary<string, object[]>();
@@ -170,6 +170,11 @@ namespace AppServer
             pDataOUT = pDataIN;
             pStError = "";
             return 0;
+        }
+
+        public void Dispose()
+        {
+            Console.WriteLine("Fin de sesión " + usuario);
         }
 
         public static void Main(string[] args)
