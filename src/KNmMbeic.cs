@@ -1,5 +1,4 @@
 using KactusDiscovery;
-using Microsoft.Win32;
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -440,7 +439,7 @@ namespace KNmMbeicBD
             {
                 // The input must be an object[]. Any other value ends in the general catch as an
                 // InvalidCastException message.
-                object[] _params = (object[])pArrPrograma; ;
+                object[] _params = (object[])pArrPrograma;
                 object[] x;
                 com.BuscarPathProgramaArreglo(_params, pStParams, pStTipUsua, pStCodUsua, out x);
                 pDataOUT = x;
@@ -468,8 +467,7 @@ namespace KNmMbeicBD
             try
             {
                 object[] _params = (object[])pDataIN;
-                var rt = com.GenerarRMT(_params);
-                return rt;
+                return com.GenerarRMT(_params);
             }
             catch (FaultException x)
             {
