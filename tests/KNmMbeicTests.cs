@@ -7,7 +7,7 @@ using Xunit;
 namespace KNmMbeicBD.Tests
 {
     /// <summary>
-    /// Each job of KNmMbeic, called as a COM client calls it, against one stand-in process.
+    /// The members of KNmMbeic, called as a COM client calls them, against one stand-in process.
     /// </summary>
     public class KNmMbeicTests : IClassFixture<Servidor>
     {
