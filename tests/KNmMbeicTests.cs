@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Xunit;
 
 namespace KNmMbeicBD.Tests
@@ -36,8 +35,7 @@ namespace KNmMbeicBD.Tests
                 Assert.Equal(2, cuantos);
                 // A new channel ends the session of the one it replaces.
                 Assert.Equal(0, kactus.ProgramLogin(new object[] { "marta", "secreto" }, out salida, out error));
-                Thread.Sleep(250);
-                kactus.Set_Appserver("localhost", servidor.Puerto);
+                servidor.Abrir(kactus);
                 Assert.Equal(1, servidor.Veces("Fin de sesión marta", 1));
             }
         }

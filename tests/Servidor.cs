@@ -73,11 +73,16 @@ namespace KNmMbeicBD.Tests
         /// Mono's net.tcp listener now and then loses a connection that comes about 100 ms after
         /// the one before, and that client waits forever; so each new channel waits a little first.
         /// </summary>
-        public KNmMbeic Canal()
+        public void Abrir(KNmMbeic kactus)
         {
             Thread.Sleep(250);
-            var kactus = new KNmMbeic();
             kactus.Set_Appserver("localhost", Puerto);
+        }
+
+        public KNmMbeic Canal()
+        {
+            var kactus = new KNmMbeic();
+            Abrir(kactus);
             return kactus;
         }
 
